@@ -39,7 +39,9 @@ namespace AppServer
         private static string Texto(object valor)
         {
             if (valor is byte[])
-                return "\"" + Encoding.UTF8.GetString((byte[])valor).Replace("\n", "\\n") + "\"";
+                valor = Encoding.UTF8.GetString((byte[])valor).Replace("\n", "\\n");
+            if (valor is string)
+                return "\"" + valor + "\"";
             if (valor is object[])
                 return "{" + string.Join(", ", ((object[])valor).Select(Texto)) + "}";
             return valor == null ? "null" : valor.ToString();
