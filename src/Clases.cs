@@ -39,7 +39,7 @@ namespace KNmHocofBD
     {
         /// <summary>
         /// This is the user-facing text sent for dropped or timed-out connections in methods that
-        /// do not reconnect. It replaces the exception's own message, and only the exception type
+        /// do not repeat the call. It replaces the exception's own message, and only the exception type
         /// name is put in front of it.
         /// </summary>
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
@@ -67,26 +67,27 @@ namespace KNmHocofBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException ex)
             {
-                // The call is retried once on a fresh channel after logging in again. If the
+                // The session is logged in again. The call is retried once on the fresh channel
+                // only when the old one was already faulted, so the delta never reached the
+                // server; else the server may have applied it, and the failure is reported. If the
                 // retried call throws, the exception comes from inside this handler, so the
                 // handlers below do not convert it.
                 InicializaServer();
+                if (!(ex is CommunicationObjectFaultedException))
+                    throw new COMException(ex.GetType().FullName + Message);
                 Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (Result == null)
                     return DBNull.Value;
                 else
                     return Result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may have applied the delta before the reply was lost: it is not sent again.
                 InicializaServer();
-                Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (Result == null)
-                    return DBNull.Value;
-                else
-                    return Result;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -294,6 +295,9 @@ namespace KNmHocofBD
             // These values are kept so InicializaServer can rebuild the channel later without the
             // caller passing them again.
             g_valueB = valueB;
+            // El canal anterior, si lo hay, se libera antes de abrir el nuevo.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             ServiceWrapper<KNmHocofBD.ServiceReference.IKNmHocofWCF> sw = new KactusDiscovery.ServiceWrapper<KNmHocofBD.ServiceReference.IKNmHocofWCF>(valueA, valueB);
             com = sw.Channel;
         }
@@ -318,13 +322,13 @@ namespace KNmHocofBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -507,21 +511,21 @@ namespace KNmHocofBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException ex)
             {
+                // As in AS_ApplyUpdates, the statement is only sent again if it never left.
                 InicializaServer();
+                if (!(ex is CommunicationObjectFaultedException))
+                    throw new COMException(ex.GetType().FullName + "  " + Message);
                 pDatIN = (Object[])pDataIN;
                 arc = com.EjecutarSQL(pDatIN, out pDatOUT, out pStError);
                 pDataOUT = pDatOUT;
                 return arc;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                pDatIN = (Object[])pDataIN;
-                arc = com.EjecutarSQL(pDatIN, out pDatOUT, out pStError);
-                pDataOUT = pDatOUT;
-                return arc;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -17,6 +18,20 @@ namespace KNmHocofBD.Tests
         private readonly KNmHocof knm = new KNmHocof();
         private object datos, owner;
         private string error;
+        private readonly TextWriter consola = Console.Out;
+        private readonly Registro registro = new Registro();
+
+        // Guarda lo que imprime el servidor, una línea por llamada, y avisa de cada línea.
+        private class Registro : StringWriter
+        {
+            public Action<string> AlImprimir;
+
+            public override void WriteLine(string linea)
+            {
+                base.WriteLine(linea);
+                AlImprimir?.Invoke(linea);
+            }
+        }
 
         public KNmHocofTests()
         {
@@ -24,6 +39,7 @@ namespace KNmHocofBD.Tests
             libre.Start();
             puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
             libre.Stop();
+            Console.SetOut(registro);
             host = ServidorKNmHocof.Abrir(puerto);
             knm.Set_Appserver("localhost", puerto.ToString());
         }
@@ -31,6 +47,7 @@ namespace KNmHocofBD.Tests
         public void Dispose()
         {
             host.Abort();
+            Console.SetOut(consola);
         }
 
         private void Ingresar()
@@ -42,6 +59,18 @@ namespace KNmHocofBD.Tests
         {
             host.Abort();
             host = ServidorKNmHocof.Abrir(puerto);
+        }
+
+        // La sesión cae una vez, cuando el servidor ya atiende la llamada y antes de que responda.
+        private void CaerSesionDurante(string llamada)
+        {
+            registro.AlImprimir = linea =>
+            {
+                if (!linea.StartsWith(llamada))
+                    return;
+                registro.AlImprimir = null;
+                OperationContext.Current.Channel.Abort();
+            };
         }
 
         private void Escribir(string proveedor, string registros)
@@ -116,7 +145,16 @@ namespace KNmHocofBD.Tests
             int leidos;
             object parametros = DBNull.Value;
             Assert.Equal("r1\n", Encoding.UTF8.GetString((byte[])knm.AS_GetRecords("Reconexion", -1, out leidos, 0, "", ref parametros, ref owner)));
-            CaerSesion();
+
+            // Si la sesión cae después de que el servidor aplicó la llamada, no se repite: se ingresa
+            // de nuevo y se informa la falla.
+            CaerSesionDurante("AS_ApplyUpdates");
+            Assert.Throws<COMException>(() => Escribir("Reconexion", "r2\n"));
+            Assert.Equal("r1\nr2\n", Encoding.UTF8.GetString((byte[])knm.AS_GetRecords("Reconexion", -1, out leidos, 0, "", ref parametros, ref owner)));
+            CaerSesionDurante("EjecutarSQL");
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente",
+                Assert.Throws<COMException>(() => knm.EjecutarSQL(new object[] { "UPDATE 2" }, out datos, out error)).Message);
+            Assert.Single(registro.ToString().Split('\n'), linea => linea.StartsWith("EjecutarSQL({\"UPDATE 2\"})"));
             Assert.Equal(0, knm.EjecutarSQL(new object[] { "SELECT 2" }, out datos, out error));
             Assert.Equal("SELECT 2", ((object[])datos)[1]);
 
