@@ -298,8 +298,7 @@ namespace KNmHocofBD
             // El canal anterior, si lo hay, se libera antes de abrir el nuevo.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            ServiceWrapper<KNmHocofBD.ServiceReference.IKNmHocofWCF> sw = new KactusDiscovery.ServiceWrapper<KNmHocofBD.ServiceReference.IKNmHocofWCF>(valueA, valueB);
-            com = sw.Channel;
+            com = new ServiceWrapper<KNmHocofBD.ServiceReference.IKNmHocofWCF>(valueA, valueB).Channel;
         }
         public Int32 ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError)
         {
@@ -374,8 +373,7 @@ namespace KNmHocofBD
         {
             try
             {
-                DateTime Fecha = com.BuscarFechaServidor();
-                return Fecha;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -451,8 +449,7 @@ namespace KNmHocofBD
             try
             {
                 Object[] pData = (Object[])pDataIN;
-                Int32 arc = com.GenerarRMT(pData);
-                return arc;
+                return com.GenerarRMT(pData);
             }
             catch (FaultException ex)
             {
