@@ -46,8 +46,8 @@ namespace KNmHocofBD
         private KNmHocofBD.ServiceReference.IKNmHocofWCF com;
         private Object g_data_in, g_data_out;
         private String g_Txterror;
-        private String g_valueA;
-        private String g_valueB;
+        private String g_Servidor;
+        private String g_Puerto;
 
         #region "Metodos AppServer"
         public Object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -282,7 +282,7 @@ namespace KNmHocofBD
         //Métodos de los programas
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -291,10 +291,10 @@ namespace KNmHocofBD
         public void Set_Appserver(String valueA, String valueB)
         {
             //Guarda los valores de Servidor
-            g_valueA = valueA;
+            g_Servidor = valueA;
             // These values are kept so InicializaServer can rebuild the channel later without the
             // caller passing them again.
-            g_valueB = valueB;
+            g_Puerto = valueB;
             // El canal anterior, si lo hay, se libera antes de abrir el nuevo.
             if (com != null)
                 ((IClientChannel)com).Abort();
