@@ -338,18 +338,18 @@ namespace KNmHocofBD
         }
         public Int32 Generic(Object pDataIN, out Object pDataOUT)
         {
-            Object[] pDatoN;
+            Object[] pDatIN;
             // DBNull input becomes { "" }. Any other value must be an object[], and this cast runs
             // outside the try, so a wrong type escapes unwrapped.
             if (pDataIN is DBNull)
-                pDatoN = new Object[1] { "" };
+                pDatIN = new Object[1] { "" };
             else
-                pDatoN = (Object[])pDataIN;
+                pDatIN = (Object[])pDataIN;
             try
             {
-                Object[] pDataON;
-                Int32 arc = com.Generic(pDatoN, out pDataON);
-                pDataOUT = pDataON;
+                Object[] pDatOUT;
+                Int32 arc = com.Generic(pDatIN, out pDatOUT);
+                pDataOUT = pDatOUT;
                 return arc;
             }
             catch (FaultException ex)
